@@ -1,0 +1,36 @@
+using System;
+using System.Text;
+using System.Runtime.InteropServices;   // For DLLImport
+using System.Security;      // For Security attributes
+using System.Security.Permissions;  // For Permission attributes
+
+namespace ElleLix.HistClient.Util
+{
+    /// <summary>
+    /// Used for calls to the native (gdi32 and kernel32) dlls
+    /// </summary>
+    public sealed class NativeMethods
+    {
+        /// <summary>
+        /// Frees a GDI object handle; a nonzero result means success.
+        /// </summary>
+        [DllImport("gdi32.dll")]
+        internal static extern int DeleteObject(IntPtr hDc); 
+
+        #region ..Kernel
+
+        /// <summary>
+        /// Reads a value from the per-user profile settings; the return value is the number of
+        /// characters copied, excluding the terminating null.
+        /// </summary>
+        [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
+        internal static extern uint GetProfileString(string lpAppName, string lpKeyName, string lpDefault, StringBuilder lpReturnedString, uint nSize);  
+	    #endregion
+
+
+        // Private constructor, no objects of this type allowed
+        private NativeMethods()
+        {
+        }
+	}
+}
