@@ -8,7 +8,7 @@ namespace ElleLix.HistClient.Util
     /// </summary>
     [Guid("3e4b11e4-b38a-11da-8473-0007e978b186"), InterfaceType(ComInterfaceType.InterfaceIsDual)]
     [ComVisible(true)]
-    internal interface IManagedMemoryMgr
+    public interface IManagedMemoryMgr
     {
         /// <summary>
         /// Collects this instance.

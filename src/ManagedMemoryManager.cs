@@ -3,21 +3,6 @@ using System.Runtime.InteropServices;
 
 namespace ElleLix.HistClient.Util
 {
-	#region Interfaces
-	/// <summary>
-	/// This interface is exposed to COM as IUnknown-only, so unmanaged callers bind through the
-	/// vtable.
-	/// </summary>
-	[Guid("3E4B11E5-B38A-11DA-8473-0007E978B186")]
-		[InterfaceType(ComInterfaceType.InterfaceIsIUnknown),ComVisible(true)]
-		public interface IManagedMemoryMgr
-		{
-			void CollectAll();
-			void CollectAndWaitForFinalize();
-		}
-	#endregion
-
-
 	[ProgId("ElleLix.HistClient.Util.ManagedMemoryManager"),
 	Guid("3E4B11E5-B38A-11DA-8473-0007E978B186"),
 	ClassInterface(ClassInterfaceType.None),ComVisible(true),

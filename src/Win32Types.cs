@@ -25,6 +25,26 @@ namespace ElleLix.HistClient.Util
     }
 
     /// <summary>
+    /// List view item, in the native LVITEM layout
+    /// </summary>
+    internal struct LVITEM
+    {
+        public uint mask;
+        public int iItem;
+        public int iSubItem;
+        public uint state;
+        public uint stateMask;
+        public IntPtr pszText;
+        public int cchTextMax;
+        public int iImage;
+        public IntPtr lParam;
+        public int iIndent;
+        public int iGroupId;
+        public uint cColumns;
+        public IntPtr puColumns;
+    }
+
+    /// <summary>
     /// List view find information
     /// </summary>
     internal struct LVFINDINFO

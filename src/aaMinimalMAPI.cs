@@ -46,7 +46,7 @@ namespace ElleLix.HistClient.Util
          [PermissionSet(SecurityAction.Demand, Name = "Execution")]
          get
          {
-            string mapi = Path.Combine(Environment.SystemDirectory, "MAPI32.DLL");
+            string mapi = Path.GetFullPath(Path.Combine(Environment.SystemDirectory, "MAPI32.DLL"));
             FileIOPermission filePermission = new FileIOPermission(FileIOPermissionAccess.Read, mapi);
             // The read permission is asserted only for the existence check and is always reverted
             // in finally.

@@ -1,0 +1,111 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+// WinForms, the process environment and the registry are shared: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ElleLix.HistClient.Util.Tests
+{
+    /// <summary>
+    /// Points the Windows stand-ins of stubs/ at files of the test's own, and answers the modal
+    /// dialogs that a test opens.
+    /// </summary>
+    internal static class StandIns
+    {
+        public static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
+
+        public static string NewTempFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "histclient-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// <summary>Writes the per-user profile that GetProfileString reads.</summary>
+        public static void SetProfile(string histClientSection)
+        {
+            string file = Path.Combine(NewTempFolder(), "win.ini");
+            File.WriteAllText(file, "[HistClient]\n" + histClientSection + "\n");
+            Environment.SetEnvironmentVariable("HISTCLIENT_PROFILE", file);
+        }
+
+        /// <summary>
+        /// Runs show on this thread; while it waits, answer is called with each form that opens
+        /// until it closes one.
+        /// </summary>
+        public static T Answer<T>(Func<T> show, Action<Form> answer)
+        {
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                Form[] before = Application.OpenForms.Cast<Form>().ToArray();
+                timer.Tick += delegate
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Except(before).ToArray())
+                    {
+                        if (form.Visible)
+                        {
+                            answer(form);
+                        }
+                    }
+                };
+                timer.Start();
+                return show();
+            }
+        }
+
+        public static Button FindButton(Control parent, string text)
+        {
+            foreach (Control control in parent.Controls)
+            {
+                Button button = control as Button;
+                if (button != null && button.Text.Replace("&", "") == text)
+                {
+                    return button;
+                }
+                Button inner = FindButton(control, text);
+                if (inner != null)
+                {
+                    return inner;
+                }
+            }
+            return null;
+        }
+
+        public static T Find<T>(Control parent) where T : Control
+        {
+            foreach (Control control in parent.Controls)
+            {
+                T found = (control as T) ?? Find<T>(control);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Starts the SQL Server HTTP stand-in on a free loopback port.</summary>
+        public static Process StartSqlServer(out int port)
+        {
+            System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            ProcessStartInfo start = new ProcessStartInfo("python3", "sqlhttp_server.py " + port)
+            {
+                UseShellExecute = false,
+                WorkingDirectory = Folder,
+                RedirectStandardOutput = true
+            };
+            Process server = Process.Start(start);
+            // The server prints one line once it listens.
+            server.StandardOutput.ReadLine();
+            return server;
+        }
+    }
+}

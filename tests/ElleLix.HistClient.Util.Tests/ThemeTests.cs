@@ -1,0 +1,107 @@
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using ElleLix.CommonUI.ThemeColor;
+using Xunit;
+
+namespace ElleLix.HistClient.Util.Tests
+{
+    public class ThemeTests : IDisposable
+    {
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("HISTCLIENT_PROFILE", null);
+            aaThemeUtilities.ThemeEnabled = false;
+        }
+
+        private static Color Theme(EUserInterfacePart part)
+        {
+            return aaThemeUtilities.ThemeColorProvider.GetColor(part);
+        }
+
+        // True when the colour is within a few steps of the expected one.
+        private static bool Near(Color expected, Color actual)
+        {
+            return Math.Abs(expected.R - actual.R) <= 6 && Math.Abs(expected.G - actual.G) <= 6 && Math.Abs(expected.B - actual.B) <= 6;
+        }
+
+        private static Bitmap Paint(Control control)
+        {
+            Bitmap bitmap = new Bitmap(control.Width, control.Height);
+            control.DrawToBitmap(bitmap, new Rectangle(0, 0, control.Width, control.Height));
+            return bitmap;
+        }
+
+        [Fact]
+        public void TheProfileOverridesTheCheckedButtonColour()
+        {
+            StandIns.SetProfile("ToolbarButtonHighlightColor=10 20 30");
+
+            Assert.Equal(Color.FromArgb(10, 20, 30), aaThemeUtilities.GetColor(EUserInterfacePart.ButtonCheckedGradientBegin));
+            Assert.Equal(Theme(EUserInterfacePart.ButtonCheckedGradientEnd), aaThemeUtilities.GetColor(EUserInterfacePart.ButtonCheckedGradientEnd));
+        }
+
+        [Theory]
+        [InlineData("")]
+        [InlineData("1 2")]
+        [InlineData("10 20")]
+        [InlineData("10 20 30 40")]
+        [InlineData("10 20 300")]
+        [InlineData("10 twenty 30")]
+        public void AnUnusableOverrideFallsBackToTheTheme(string value)
+        {
+            StandIns.SetProfile("ToolbarButtonHighlightColor=" + value);
+
+            Color color = aaThemeUtilities.GetColor(EUserInterfacePart.ButtonCheckedGradientBegin);
+
+            Assert.Equal(Theme(EUserInterfacePart.ButtonCheckedGradientBegin), color);
+            Assert.NotEqual(Color.FromArgb(0, 0, 0), color);
+        }
+
+        [Fact]
+        public void FillsGradientsAndDrawsBordersInsideTheRectangle()
+        {
+            using (Bitmap bitmap = new Bitmap(20, 20))
+            using (Graphics g = Graphics.FromImage(bitmap))
+            {
+                g.Clear(Color.White);
+                aaThemeUtilities.FillRectangle(g, new Rectangle(0, 0, 20, 20), Color.Red, Color.Blue, LinearGradientMode.Vertical);
+                aaThemeUtilities.DrawRectangle(g, new Rectangle(5, 5, 10, 10), Color.Lime);
+                aaThemeUtilities.FillRectangle(g, new Rectangle(0, 0, 0, 20), Color.Black, Color.Black, LinearGradientMode.Vertical);
+                aaThemeUtilities.DrawRectangle(g, new Rectangle(0, 0, 1, 20), Color.Black);
+
+                Assert.True(bitmap.GetPixel(0, 0).R > 230 && bitmap.GetPixel(0, 0).B < 25);
+                Assert.True(bitmap.GetPixel(0, 19).B > 230 && bitmap.GetPixel(0, 19).R < 25);
+                Assert.Equal(Color.Lime.ToArgb(), bitmap.GetPixel(5, 5).ToArgb());
+                Assert.Equal(Color.Lime.ToArgb(), bitmap.GetPixel(14, 14).ToArgb());
+                Assert.NotEqual(Color.Lime.ToArgb(), bitmap.GetPixel(15, 15).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void PanelSizedToChildrenShowsTheSideBarPastThem()
+        {
+            using (Form form = new Form { ClientSize = new Size(300, 60) })
+            using (aaThemedPanel panel = new aaThemedPanel { Location = Point.Empty, Size = new Size(300, 60) })
+            {
+                panel.Controls.Add(new Label { Location = new Point(10, 10), Size = new Size(50, 20) });
+                form.Controls.Add(panel);
+                form.Show();
+
+                using (Bitmap whole = Paint(panel))
+                {
+                    Assert.True(Near(panel.BackColor, whole.GetPixel(150, 1)));
+                }
+                panel.SizeToChildren = true;
+                using (Bitmap sized = Paint(panel))
+                {
+                    Assert.True(Near(panel.BackColor, sized.GetPixel(5, 1)));
+                    // Past the child (right edge 60, plus 6) the horizontal side-bar gradient shows.
+                    Assert.False(Near(panel.BackColor, sized.GetPixel(80, 1)));
+                    Assert.True(Near(Theme(EUserInterfacePart.Ui_Panel_Framing_SideBar_BackEnd), sized.GetPixel(298, 30)));
+                }
+            }
+        }
+    }
+}
