@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -35,26 +36,53 @@ namespace ElleLix.HistClient.Util.Tests
         }
 
         /// <summary>
-        /// Runs show on this thread; while it waits, answer is called with each form that opens
-        /// until it closes one.
+        /// Runs show on this thread; while it waits, answer is called with each form that opens,
+        /// again while it stays open. A form still open after ten seconds, or whose answer
+        /// failed, is closed and the test fails.
         /// </summary>
         public static T Answer<T>(Func<T> show, Action<Form> answer)
         {
             using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 })
             {
                 Form[] before = Application.OpenForms.Cast<Form>().ToArray();
+                HashSet<Form> answering = new HashSet<Form>();
+                DateTime deadline = DateTime.Now.AddSeconds(10);
+                Exception failure = null;
                 timer.Tick += delegate
                 {
                     foreach (Form form in Application.OpenForms.Cast<Form>().Except(before).ToArray())
                     {
-                        if (form.Visible)
+                        if (failure != null || DateTime.Now > deadline)
                         {
-                            answer(form);
+                            failure = failure ?? new TimeoutException("Still open: " + form.Text);
+                            form.Close();
+                        }
+                        else if (form.Visible && answering.Add(form))
+                        {
+                            // Answered from the message loop, not the tick, so that a box the
+                            // answer opens gets its own answer.
+                            form.BeginInvoke(new MethodInvoker(delegate
+                            {
+                                try
+                                {
+                                    answer(form);
+                                }
+                                catch (Exception e)
+                                {
+                                    failure = e;
+                                }
+                                answering.Remove(form);
+                            }));
                         }
                     }
                 };
                 timer.Start();
-                return show();
+                T result = show();
+                if (failure != null)
+                {
+                    throw new Exception("The dialog was not answered", failure);
+                }
+                return result;
             }
         }
 
@@ -76,11 +104,11 @@ namespace ElleLix.HistClient.Util.Tests
             return null;
         }
 
-        public static T Find<T>(Control parent) where T : Control
+        public static T Find<T>(Control parent, Func<T, bool> fits) where T : Control
         {
             foreach (Control control in parent.Controls)
             {
-                T found = (control as T) ?? Find<T>(control);
+                T found = (control is T && fits((T)control)) ? (T)control : Find<T>(control, fits);
                 if (found != null)
                 {
                     return found;

@@ -103,5 +103,47 @@ namespace ElleLix.HistClient.Util.Tests
                 }
             }
         }
+
+        [Fact]
+        public void ThemedTabsAreOwnerDrawnAndTheirPagesPainted()
+        {
+            aaThemeUtilities.ThemeEnabled = true;
+            using (Form form = new Form { ClientSize = new Size(300, 200) })
+            using (TabControl tabs = new TabControl { Location = Point.Empty, Size = new Size(300, 200) })
+            using (aaTabControlExtender extender = new aaTabControlExtender())
+            {
+                TabPage page = new TabPage("First");
+                tabs.TabPages.Add(page);
+                tabs.TabPages.Add(new TabPage("Second"));
+                form.Controls.Add(tabs);
+                extender.SetUserDrawnTabs(tabs, true);
+                extender.SetUserPainted(page, true);
+                form.Show();
+                Application.DoEvents();
+
+                Assert.Equal(TabDrawMode.OwnerDrawFixed, tabs.DrawMode);
+                using (Bitmap tabBitmap = Paint(tabs))
+                using (Bitmap pageBitmap = Paint(page))
+                {
+                    Rectangle second = tabs.GetTabRect(1);
+                    Assert.True(Near(Theme(EUserInterfacePart.UIPART_TAB_BACKGROUND), tabBitmap.GetPixel(second.Left + 3, second.Top + 3)));
+                    Assert.True(Near(Theme(EUserInterfacePart.UIPART_TAB_BACKGROUND), pageBitmap.GetPixel(10, 1)));
+                    Assert.True(Near(Theme(EUserInterfacePart.UIPART_CONTROL_BACKGROUND), pageBitmap.GetPixel(10, page.Height - 2)));
+                }
+            }
+        }
+
+        [Fact]
+        public void WithoutTheThemeTabsKeepTheirOwnDrawing()
+        {
+            using (TabControl tabs = new TabControl())
+            using (aaTabControlExtender extender = new aaTabControlExtender())
+            {
+                extender.SetUserDrawnTabs(tabs, true);
+
+                Assert.True(extender.GetUserDrawnTabs(tabs));
+                Assert.Equal(TabDrawMode.Normal, tabs.DrawMode);
+            }
+        }
     }
 }
