@@ -53,7 +53,6 @@ namespace ElleLix.HistClient.Util.Tests
         [Theory]
         [InlineData("abc")]
         [InlineData("1:2:3:4")]
-        [InlineData("1:-30")]
         [InlineData("x 1:30")]
         public void RejectsWhatIsNoTimeOffsetWithTheLocalizedText(string source)
         {

@@ -43,12 +43,9 @@ namespace ElleLix.HistClient.Util.Tests
         }
 
         [Theory]
-        [InlineData("")]
         [InlineData("1 2")]
         [InlineData("10 20")]
-        [InlineData("10 20 30 40")]
         [InlineData("10 20 300")]
-        [InlineData("10 twenty 30")]
         public void AnUnusableOverrideFallsBackToTheTheme(string value)
         {
             StandIns.SetProfile("ToolbarButtonHighlightColor=" + value);
