@@ -56,6 +56,9 @@ namespace ElleLix.HistClient.Util
 
                 GenWatermarkImage genWatermarkImage = new GenWatermarkImage(strText, QueryGraceImage);
                 imgWaterMark = genWatermarkImage.GenerateWatermarkImage(genWatermarkImage.GetQueryConstant);
+
+                // Records the minute just rendered, so later calls in the same minute return null.
+                MinuteAlreadyShow = currMinutesLeft;
             }
 
             return imgWaterMark;

@@ -111,17 +111,14 @@ namespace ElleLix.HistClient.Util
                         LinearGradientMode.Horizontal);
                 }
 
-                // Fill Rectangle with back color
-                if (this.BackColor != this.BackEndColor)
-                {
-                    // Drawn after the side bar, so it covers the left part up to rightWidth and
-                    // leaves the side bar visible to the right.
-                    aaThemeUtilities.FillRectangle(e.Graphics,
-                        new Rectangle(0, 0, rightWidth, this.Height),
-                        this.BackColor,
-                        this.BackEndColor,
-                        this.LinearGradientMode);
-                }
+                // Fill Rectangle with back color; equal colours give a plain fill of that colour.
+                // Drawn after the side bar, so it covers the left part up to rightWidth and
+                // leaves the side bar visible to the right.
+                aaThemeUtilities.FillRectangle(e.Graphics,
+                    new Rectangle(0, 0, rightWidth, this.Height),
+                    this.BackColor,
+                    this.BackEndColor,
+                    this.LinearGradientMode);
             }
         }
 

@@ -72,6 +72,8 @@ namespace ElleLix.HistClient.Util.Tests
 
             Assert.False(watermark.CheckIfGracePeriodOver());
             Assert.True(DrawnPixels(watermark.CheckGetGraceModeImage()) > 20);
+            // Within the same minute nothing new is drawn.
+            Assert.Null(watermark.CheckGetGraceModeImage());
             watermark.RecordDateTime = DateTime.Now.AddMinutes(-1);
             Assert.True(watermark.CheckIfGracePeriodOver());
         }

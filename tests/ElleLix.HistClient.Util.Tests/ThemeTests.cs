@@ -98,6 +98,13 @@ namespace ElleLix.HistClient.Util.Tests
                     Assert.False(Near(panel.BackColor, sized.GetPixel(80, 1)));
                     Assert.True(Near(Theme(EUserInterfacePart.Ui_Panel_Framing_SideBar_BackEnd), sized.GetPixel(298, 30)));
                 }
+                panel.SizeToChildren = false;
+                panel.BackColor = panel.BackEndColor = Color.FromArgb(120, 200, 120);
+                using (Bitmap plain = Paint(panel))
+                {
+                    // A gradient of one colour is that colour.
+                    Assert.True(Near(panel.BackColor, plain.GetPixel(150, 30)));
+                }
             }
         }
 
