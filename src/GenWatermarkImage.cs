@@ -241,7 +241,9 @@ namespace ElleLix.HistClient.Util
                 }
 
                 // Assigned in finally, so the caller's reference is set even if the copy throws.
-                // It is null if the copy was never made.
+                // It is null if the copy was never made. The resource image it replaces is
+                // released.
+                waterMarkImageBase.Dispose();
                 waterMarkImageBase = watermarkImage;
             }
         }

@@ -95,8 +95,8 @@ namespace ElleLix.HistClient.Util
     /// </summary>
     internal struct POINT
     {
-        private long x;
-        private long y;
+        private int x;
+        private int y;
     }
 
     /// <summary>

@@ -423,7 +423,10 @@ namespace ElleLix.HistClient.Util
             {
                 // Any failure to create, fetch or read the web response is turned into the
                 // localized URL error.
-                return ReadStream(new StreamReader(WebRequest.Create(source).GetResponse().GetResponseStream()));
+                using (WebResponse response = WebRequest.Create(source).GetResponse())
+                {
+                    return ReadStream(new StreamReader(response.GetResponseStream()));
+                }
             }
             catch { }
             throw new ApplicationException(s_localizer.Format("aaCSVParser_ErrorReadingURL",source));
@@ -436,8 +439,8 @@ namespace ElleLix.HistClient.Util
                 throw new ArgumentNullException("reader");
             }
 
-            // Blank or whitespace-only lines are skipped. A read error is logged and the lines
-            // gathered so far are returned rather than thrown.
+            // Blank or whitespace-only lines are skipped. A read error is logged and thrown on, and
+            // the reader is closed either way.
             ArrayList lines = new ArrayList();
             try
             {
@@ -449,11 +452,15 @@ namespace ElleLix.HistClient.Util
                         lines.Add(line);
                     }
                 }
-                reader.Close();
             }
             catch(Exception e)
             {
                 ElleLix.Diagnostics.Logger.LogTrace("ReadStream::Error occured while Reading: "+e.ToString());
+                throw;
+            }
+            finally
+            {
+                reader.Close();
             }
             return lines;
         }

@@ -173,14 +173,18 @@ namespace ElleLix.HistClient.Util
         /// <summary>
         /// The link covers the first occurrence of searchText in text. Setting LinkArea creates the
         /// entry that Links[0] refers to, and that entry's Description holds the address that is
-        /// opened on click.
+        /// opened on click. A text without searchText gets no link.
         /// </summary>
         private static LinkLabel AddLinkLabel(string text, string searchText)
         {
-            LinkLabel displayLinkLabel = new LinkLabel() { LinkArea = new LinkArea(text.IndexOf(searchText), searchText.Length) };
+            int linkStart = text.IndexOf(searchText);
+            LinkLabel displayLinkLabel = new LinkLabel() { LinkArea = (linkStart < 0) ? new LinkArea(0, 0) : new LinkArea(linkStart, searchText.Length) };
             displayLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(displayLinkLabel_LinkClicked);
             displayLinkLabel.Text = text;
-            displayLinkLabel.Links[0].Description = "https://online.vendor.example/";
+            if (linkStart >= 0)
+            {
+                displayLinkLabel.Links[0].Description = "https://online.vendor.example/";
+            }
             displayLinkLabel.Location = new Point(40, 10);
             displayLinkLabel.AutoSize = true;
             return displayLinkLabel;
@@ -340,7 +344,8 @@ namespace ElleLix.HistClient.Util
 
         /// <summary>
         /// Returns DialogResult.Abort after any exception; the error is shown to the user and
-        /// logged. Unless the result is OK, fileNames stays null and fileName stays "".
+        /// logged. fileName carries the initial name in; unless the result is OK, fileNames stays
+        /// null and fileName comes back "".
         /// </summary>
         [PermissionSet(SecurityAction.Demand, Name = "Execution")]
         internal static DialogResult DoChooseOpenFileName(string filter,
@@ -351,6 +356,7 @@ namespace ElleLix.HistClient.Util
                                                           out string[] fileNames)
         {
             fileNames = null;
+            string initialFileName = fileName;
             fileName = "";
 
             try
@@ -364,7 +370,7 @@ namespace ElleLix.HistClient.Util
 
                     openFileDialog.Multiselect = bMultiSelect;
                     openFileDialog.InitialDirectory = initialFolder;
-                    openFileDialog.FileName = fileName;
+                    openFileDialog.FileName = initialFileName;
                     // The dialog accepts only files and paths that exist.
                     openFileDialog.CheckFileExists = true;
                     openFileDialog.CheckPathExists = true;

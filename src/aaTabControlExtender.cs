@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Security.Permissions;
@@ -19,8 +20,9 @@ namespace ElleLix.HistClient.Util
         /// <summary>
         /// private members
         /// </summary>
-        private bool m_userDrawnTabs;
-        private bool m_userPaintedTab;
+        // The values are kept per control, since one extender serves several tab controls and pages.
+        private readonly Dictionary<Component, bool> m_userDrawnTabs = new Dictionary<Component, bool>();
+        private readonly Dictionary<Component, bool> m_userPaintedTab = new Dictionary<Component, bool>();
         private readonly DrawItemEventHandler m_drawItemEventhandler;
         private readonly PaintEventHandler m_paintEventHandler;
 
@@ -38,7 +40,7 @@ namespace ElleLix.HistClient.Util
         public void SetUserPainted(Component component, bool bUserDrawn)
         {
             // cache the value so that we can return it
-            m_userPaintedTab = bUserDrawn;
+            m_userPaintedTab[component] = bUserDrawn;
             TabPage tabPage = component as TabPage;
 
             // Handlers are attached only while theming is enabled; with theming off, the value is
@@ -46,7 +48,7 @@ namespace ElleLix.HistClient.Util
             if ((tabPage != null) && (aaThemeUtilities.ThemeEnabled))
             {
                 // subscribe or unsubscribe OnPaint handler
-                if (m_userPaintedTab)
+                if (bUserDrawn)
                     tabPage.Paint += m_paintEventHandler;
                 else
                     tabPage.Paint -= m_paintEventHandler;
@@ -62,7 +64,8 @@ namespace ElleLix.HistClient.Util
         /// <returns>returns true if it is user drawn</returns>
         public bool GetUserPainted(Component component)
         {
-            return m_userPaintedTab;
+            bool userPainted;
+            return m_userPaintedTab.TryGetValue(component, out userPainted) && userPainted;
         }
 
         /// <summary>
@@ -73,14 +76,14 @@ namespace ElleLix.HistClient.Util
         public void SetUserDrawnTabs(Component component, bool userDrawnTabs)
         {
             // cache the value so that we can return it
-            m_userDrawnTabs = userDrawnTabs;
+            m_userDrawnTabs[component] = userDrawnTabs;
             TabControl tabControl = component as TabControl;
             
             if ((tabControl != null) && (aaThemeUtilities.ThemeEnabled))
             {
                 // subscribe or unsubscribe OnDrawItem handler  
                 // we need two event handler in order to override the way the tab texts are drawn
-                if (m_userDrawnTabs)
+                if (userDrawnTabs)
                 {
                     // Owner drawing must be on, or DrawItem is never raised; turning the flag off
                     // detaches the handler but leaves DrawMode as it is.
@@ -104,7 +107,8 @@ namespace ElleLix.HistClient.Util
         /// <returns>returns true if it is user drawn</returns>
         public bool GetUserDrawnTabs(Component component)
         {
-            return m_userDrawnTabs;
+            bool userDrawnTabs;
+            return m_userDrawnTabs.TryGetValue(component, out userDrawnTabs) && userDrawnTabs;
         }
 
         /// <summary>

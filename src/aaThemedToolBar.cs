@@ -220,8 +220,8 @@ namespace ElleLix.HistClient.Util
 
          using (Pen borderPen = new Pen(aaThemeUtilities.GetColor(ElleLix.CommonUI.ThemeColor.EUserInterfacePart.ButtonSelectedBorder)))
          {
-            // The border line is drawn at Height, one pixel below the client area.
-            e.Graphics.DrawLine(borderPen, 0, this.Height, maxWidth, this.Height);
+            // The border line is drawn on the last row of the client area.
+            e.Graphics.DrawLine(borderPen, 0, this.Height - 1, maxWidth, this.Height - 1);
          }            
 
       }
@@ -271,15 +271,15 @@ namespace ElleLix.HistClient.Util
                   button.Pushed)
                {
                   aaThemeUtilities.FillRectangle(e.Graphics, rectangle,
-                     aaThemeUtilities.GetColor(ElleLix.CommonUI.ThemeColor.EUserInterfacePart.ButtonSelectedGradientBegin),
-                     aaThemeUtilities.GetColor(ElleLix.CommonUI.ThemeColor.EUserInterfacePart.ButtonSelectedGradientEnd),
+                     aaThemeUtilities.GetColor(ElleLix.CommonUI.ThemeColor.EUserInterfacePart.ButtonPressedGradientBegin),
+                     aaThemeUtilities.GetColor(ElleLix.CommonUI.ThemeColor.EUserInterfacePart.ButtonPressedGradientEnd),
                      LinearGradientMode.Vertical);
                }
                else
                {
                   aaThemeUtilities.FillRectangle(e.Graphics, rectangle,
-                     aaThemeUtilities.GetColor(ElleLix.CommonUI.ThemeColor.EUserInterfacePart.ButtonPressedGradientBegin),
-                     aaThemeUtilities.GetColor(ElleLix.CommonUI.ThemeColor.EUserInterfacePart.ButtonPressedGradientEnd),
+                     aaThemeUtilities.GetColor(ElleLix.CommonUI.ThemeColor.EUserInterfacePart.ButtonSelectedGradientBegin),
+                     aaThemeUtilities.GetColor(ElleLix.CommonUI.ThemeColor.EUserInterfacePart.ButtonSelectedGradientEnd),
                      LinearGradientMode.Vertical);
                }
                aaThemeUtilities.DrawRectangle(e.Graphics, rectangle,

@@ -89,13 +89,14 @@ namespace ElleLix.HistClient.Util.Common
         public static string GetRegistry(string key, string subKey, string defaultValue)
         {
             string registryValue = defaultValue;
-            Microsoft.Win32.RegistryKey subKeyValue = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(key);
-
-            if (subKeyValue != null)
+            using (Microsoft.Win32.RegistryKey subKeyValue = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(key))
             {
-                // GetValue yields the default when the value name is missing, and a non-string
-                // value makes the cast throw.
-                registryValue = (string)subKeyValue.GetValue(subKey, defaultValue);
+                if (subKeyValue != null)
+                {
+                    // GetValue yields the default when the value name is missing, and a non-string
+                    // value makes the cast throw.
+                    registryValue = (string)subKeyValue.GetValue(subKey, defaultValue);
+                }
             }
 
             return registryValue;
@@ -130,8 +131,9 @@ namespace ElleLix.HistClient.Util.Common
             try
             {
 
-                // A missing section anywhere in the path throws and is reported as false.
-                return settings.HttpServer.Endpoints.Https.Port;
+                // A missing section anywhere in the path throws and is reported as false; a missing
+                // Port entry reads as null.
+                return settings.HttpServer.Endpoints.Https.Port != null;
             }
             catch (Exception)
             {
@@ -150,11 +152,16 @@ namespace ElleLix.HistClient.Util.Common
         {
             // Assign default Port No: 28808
             string portNo = "28808";
-            // Reading the Port_AppSetting from the json file.
-            using (StreamReader r = new StreamReader(Path.Combine(Environment.GetEnvironmentVariable("ProgramW6432"), @"Common Files\MELNOVO\Product Help Viewer\appsettings.json")))
+            // Reading the Port_AppSetting from the json file; without the ProgramW6432 variable or
+            // the settings file, the default stays.
+            string programFiles = Environment.GetEnvironmentVariable("ProgramW6432");
+            string settingsFile = (programFiles == null) ? null : Path.Combine(programFiles, @"Common Files\MELNOVO\Product Help Viewer\appsettings.json");
+            if (!File.Exists(settingsFile))
             {
-                // A missing settings file or ProgramW6432 variable throws out of this method, and
-                // the 28808 default covers only a missing port entry.
+                return portNo;
+            }
+            using (StreamReader r = new StreamReader(settingsFile))
+            {
                 string json = r.ReadToEnd();
                 dynamic settings = Newtonsoft.Json.Linq.JObject.Parse(json);
                 if (IsPropertyPortExist(settings))

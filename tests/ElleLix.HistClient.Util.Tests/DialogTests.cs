@@ -60,6 +60,15 @@ namespace ElleLix.HistClient.Util.Tests
             Assert.Equal("online support".Length, link.LinkArea.Length);
             Assert.Equal("https://online.vendor.example/", link.Links[0].Description);
             Assert.IsType<Bitmap>(icon);
+
+            // A text without the search text is shown without a link.
+            result = StandIns.Answer(() => aaSandBox.ShowMessage("No licence was found."), form =>
+            {
+                link = StandIns.Find<LinkLabel>(form, l => true);
+                ((Button)form.AcceptButton).PerformClick();
+            });
+            Assert.Equal(DialogResult.OK, result);
+            Assert.Empty(link.Links);
         }
 
         [Fact]

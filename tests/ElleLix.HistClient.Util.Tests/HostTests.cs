@@ -29,10 +29,16 @@ namespace ElleLix.HistClient.Util.Tests
         [Theory]
         [InlineData("{\"HttpServer\":{\"Endpoints\":{\"Https\":{\"Port\":4443}}}}", "4443")]
         [InlineData("{\"HttpServer\":{}}", "28808")]
+        [InlineData(null, "28808")]
         public void OpensTheHelpTopicInTheBrowser(string settings, string port)
         {
+            // Without the ProgramW6432 variable, or (null) without the settings file, the default port is used.
+            Assert.Equal("28808", HelpViewer.GetHelpPortNumber());
             string programs = StandIns.NewTempFolder();
-            File.WriteAllText(Path.Combine(programs, HelpViewerConstants.HVSettingFile), settings);
+            if (settings != null)
+            {
+                File.WriteAllText(Path.Combine(programs, HelpViewerConstants.HVSettingFile), settings);
+            }
             Environment.SetEnvironmentVariable(HelpViewerConstants.programFile, programs);
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(HelpViewerConstants.HVRegistry + "TestProduct"))
             {

@@ -141,11 +141,21 @@ namespace ElleLix.HistClient.Util.Tests
         public void WithoutTheThemeTabsKeepTheirOwnDrawing()
         {
             using (TabControl tabs = new TabControl())
+            using (TabControl other = new TabControl())
+            using (TabPage painted = new TabPage())
+            using (TabPage plain = new TabPage())
             using (aaTabControlExtender extender = new aaTabControlExtender())
             {
                 extender.SetUserDrawnTabs(tabs, true);
+                extender.SetUserDrawnTabs(other, false);
+                extender.SetUserPainted(painted, true);
+                extender.SetUserPainted(plain, false);
 
+                // Each control keeps its own value.
                 Assert.True(extender.GetUserDrawnTabs(tabs));
+                Assert.False(extender.GetUserDrawnTabs(other));
+                Assert.True(extender.GetUserPainted(painted));
+                Assert.False(extender.GetUserPainted(plain));
                 Assert.Equal(TabDrawMode.Normal, tabs.DrawMode);
             }
         }

@@ -81,7 +81,7 @@ namespace ElleLix.HistClient.Util.Tests
 
             using (Bitmap bitmap = Paint())
             {
-                Assert.True(Near(aaThemeUtilities.GetColor(EUserInterfacePart.ButtonPressedGradientBegin), Corner(bitmap, hovered)));
+                Assert.True(Near(aaThemeUtilities.GetColor(EUserInterfacePart.ButtonSelectedGradientBegin), Corner(bitmap, hovered)));
                 Assert.True(Near(Color.FromArgb(0, 128, 0), Corner(bitmap, m_toolBar.Buttons[1])));
                 Assert.Equal(Color.Red.ToArgb(), Centre(bitmap, m_toolBar.Buttons[1].Rectangle).ToArgb());
                 // The drop-down arrow (the blank placeholder) stands at three quarters of the button.
