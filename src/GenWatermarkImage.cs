@@ -300,12 +300,12 @@ namespace ElleLix.HistClient.Util
                     }
                 }
 
-                float maxHeight = float.MinValue;
+                float textTop = float.MinValue;
                 switch(m_workingObjName)
                 {
                     case QueryObjectName:
                         // A negative top places the query text 2 pixels above the image edge.
-                        maxHeight = -2;
+                        textTop = -2;
                         rgbRed = 0;
                         rgbGreen = 0;
                         rgbBlue = 0;
@@ -316,7 +316,7 @@ namespace ElleLix.HistClient.Util
                         // For a 300-pixel height, 17 percent is 51, and (300 - 51) / 2 gives 124
                         // as the top of the text, using integer division.
                         int totalTextHeight = (int)(m_baseImageHeight * .17);
-                        maxHeight = ((m_baseImageHeight - totalTextHeight) / 2);
+                        textTop = ((m_baseImageHeight - totalTextHeight) / 2);
                         if (m_bDemo == false)
                         {
                             rgbRed = 0xB3;
@@ -335,13 +335,13 @@ namespace ElleLix.HistClient.Util
 
                 // Integer division, so a 301-pixel width centres at 150. With centred alignment
                 // this x is the middle of the text, not its left edge.
-                float maxWidth = (float)(m_baseImageWidth / 2);
+                float textCenterX = (float)(m_baseImageWidth / 2);
                 using (StringFormat stringFormat = new StringFormat())
                 {
                     stringFormat.Alignment = StringAlignment.Center;
 
                     brush = new SolidBrush(Color.FromArgb(AlphaMain, rgbRed, rgbGreen, rgbBlue));
-                    pointMain = new PointF(maxWidth, maxHeight);
+                    pointMain = new PointF(textCenterX, textTop);
                     graphicsObject.DrawString(m_textForImage, mainFont, brush, pointMain, stringFormat);
 
                     // Only query text gets the shadow. It is opaque white, offset 2 pixels right
@@ -352,7 +352,7 @@ namespace ElleLix.HistClient.Util
                                                                     AlphaWhiteQuery, 
                                                                     AlphaWhiteQuery, 
                                                                     AlphaWhiteQuery));
-                        pointShadow = new PointF(maxWidth + 2, maxHeight + 2);
+                        pointShadow = new PointF(textCenterX + 2, textTop + 2);
                         graphicsObject.DrawString(m_textForImage, mainFont, brushShadow, pointShadow, stringFormat);
                     }
                 }

@@ -84,15 +84,15 @@ namespace ElleLix.HistClient.Util
 
                         insState = MsiLocateComponent(ComponentID, _CompPath, ref _PathLength);
 
-                        string failure = _CompPath.ToString();
+                        string keyPath = _CompPath.ToString();
 
                         // Read access to the path is asserted only around the DirectoryInfo lookup
                         // and reverted in the finally block.
-                        new FileIOPermission(FileIOPermissionAccess.Read, failure).Assert();
+                        new FileIOPermission(FileIOPermissionAccess.Read, keyPath).Assert();
 
                         try
                         {
-                            DirectoryInfo d = new DirectoryInfo(failure);
+                            DirectoryInfo d = new DirectoryInfo(keyPath);
                             // A root path has no parent, which throws here and leaves the empty
                             // result.
                             returnPath = d.Parent.FullName;

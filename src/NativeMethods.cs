@@ -15,7 +15,7 @@ namespace ElleLix.HistClient.Util
         /// Frees a GDI object handle; a nonzero result means success.
         /// </summary>
         [DllImport("gdi32.dll")]
-        internal static extern int DeleteObject(IntPtr hDc); 
+        internal static extern int DeleteObject(IntPtr hObject); 
 
         #region ..Kernel
 

@@ -12,7 +12,7 @@ namespace ElleLix.HistClient.Util
         // Watermark's Images Hardcoded path
         private const string QueryGraceImage = "QueryGrace";
         private const string QueryDemoImage = "QueryDemo";
-        private const string QueryDiableImage = "QueryDisable";
+        private const string QueryDisableImage = "QueryDisable";
         
         public QueryWatermark(int maxDemoModeTime, string[] localizedvalue ) : base(maxDemoModeTime, localizedvalue)
         { 
@@ -21,7 +21,7 @@ namespace ElleLix.HistClient.Util
         public Image GetNoLicenseImage(string noLicenseInfo)
         {
             // The image name selects an embedded .jpg resource, and the text is drawn on it.
-            GenWatermarkImage genWatermarkImage = new GenWatermarkImage(noLicenseInfo, QueryDiableImage);
+            GenWatermarkImage genWatermarkImage = new GenWatermarkImage(noLicenseInfo, QueryDisableImage);
             
             Image imgWaterMark = genWatermarkImage.GenerateWatermarkImage(genWatermarkImage.GetQueryConstant);
 

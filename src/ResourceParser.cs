@@ -63,16 +63,16 @@ namespace ElleLix.HistClient.Util
 
         private string GetString(string stringName)
         {
-            string downstreamString = m_resourceManager.GetString(stringName);
+            string resourceString = m_resourceManager.GetString(stringName);
 
             // ResourceManager returns null for an unknown name; turning that into an exception
             // sends both public getters to their fallback values.
-            if (downstreamString == null)
+            if (resourceString == null)
             {
                 throw new ArgumentException("Invalid string resource: " + stringName);
             }
 
-            return downstreamString;
+            return resourceString;
         }
 	}
 }

@@ -55,15 +55,15 @@ namespace ElleLix.HistClient.Util
             string[,] lines = new string[list.Count, columns];
             for (int i = 0; i < list.Count; i++)
             {
-                string instances = (string)list[i];
+                string line = (string)list[i];
                 bool quoting = false;
                 int j = 0;
                 StringBuilder sb = new StringBuilder();
-                for (int m = 0; m < instances.Length; m++)
+                for (int m = 0; m < line.Length; m++)
                 {
                     // A separator counts only outside quotes, so "1,5" stays one cell when the
                     // comma is the list separator.
-                    if (!quoting && listSeparator == instances[m])
+                    if (!quoting && listSeparator == line[m])
                     {
                         lines[i, j] = sb.ToString().Trim();
                         sb.Length = 0;
@@ -75,11 +75,11 @@ namespace ElleLix.HistClient.Util
                             break;
                         }
                     }
-                    else if (s_doubleQuote != instances[m])
+                    else if (s_doubleQuote != line[m])
                     {
-                        sb.Append(instances[m]);
+                        sb.Append(line[m]);
                     }
-                    else if (quoting && m + 1 < instances.Length && s_doubleQuote == instances[m + 1])
+                    else if (quoting && m + 1 < line.Length && s_doubleQuote == line[m + 1])
                     {
                         // Interpret a double-double-quote as single-double-quote.
                         m++;

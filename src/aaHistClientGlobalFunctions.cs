@@ -62,8 +62,8 @@ namespace ElleLix.HistClient.Util
 		{
 			// Reads the file version resource of this assembly's file on disk, not the assembly
 			// version, so callers see the ProductVersion string.
-			FileVersionInfo InstallInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
-			return InstallInfo.ProductVersion;
+			FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
+			return versionInfo.ProductVersion;
 		}
 
 		///<summary>
@@ -117,7 +117,7 @@ namespace ElleLix.HistClient.Util
 				using (RegistryKey hkMDAC = Registry.LocalMachine.OpenSubKey(dataAccessPath) )
 				{
 					// The value is read only to prove it can be read; it is not used.
-					string sHKLM = (string)hkMDAC.GetValue("Version");
+					string version = (string)hkMDAC.GetValue("Version");
 				}
 				return true;
 			}

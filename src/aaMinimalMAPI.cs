@@ -69,8 +69,8 @@ namespace ElleLix.HistClient.Util
             // Every argument needs a trailing zero character for the native call.
             char[] delimChar = ToZeroDelimitedCharArray(Delimiter);
             char[] fullPaths = ToZeroDelimitedCharArray(filePaths);
-            char[] fileNme = ToZeroDelimitedCharArray(fileNames);
-            UInt32 rv = WrapperMAPISendDocuments(IntPtr.Zero, delimChar, fullPaths, fileNme, 0);
+            char[] names = ToZeroDelimitedCharArray(fileNames);
+            UInt32 rv = WrapperMAPISendDocuments(IntPtr.Zero, delimChar, fullPaths, names, 0);
             // A user cancel or a login failure also counts as success, so only other MAPI errors
             // or exceptions return false.
             return (rv == SUCCESS_SUCCESS || rv == MAPI_E_USER_ABORT || rv == MAPI_E_LOGIN_FAILURE);

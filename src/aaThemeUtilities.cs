@@ -65,7 +65,7 @@ namespace ElleLix.HistClient.Util
 
          bool bFound = false;
          // Black is returned when neither the profile override nor the provider yields a colour.
-         Color mgtHighlightColor = Color.FromArgb(0, 0, 0);
+         Color color = Color.FromArgb(0, 0, 0);
 
          // Only ButtonCheckedGradientBegin can be overridden from the profile; every other part
          // comes from the theme provider.
@@ -95,7 +95,7 @@ namespace ElleLix.HistClient.Util
                      int red = Convert.ToInt32(tokens[0], System.Globalization.CultureInfo.InvariantCulture);
                      int green = Convert.ToInt32(tokens[1], System.Globalization.CultureInfo.InvariantCulture);
                      int blue = Convert.ToInt32(tokens[2], System.Globalization.CultureInfo.InvariantCulture);
-                     mgtHighlightColor = Color.FromArgb(red, green, blue);
+                     color = Color.FromArgb(red, green, blue);
                   }
                   else
                   {
@@ -114,14 +114,14 @@ namespace ElleLix.HistClient.Util
             try
             {
                // Provider errors are swallowed, and the colour stays black.
-               mgtHighlightColor = ThemeColorProvider.GetColor(part);
+               color = ThemeColorProvider.GetColor(part);
             }
             catch
             {
             }
          }
 
-         return mgtHighlightColor;
+         return color;
       }
 
       public static void OnThemeChanged()

@@ -73,7 +73,7 @@ namespace ElleLix.HistClient.Util
             this.MouseMove -= new System.Windows.Forms.MouseEventHandler(this.aaThemedToolBar_MouseMove);
             this.MouseLeave -= new System.EventHandler(this.aaThemedToolBar_MouseLeave);
 
-            this.SystemColorsChanged -= new EventHandler(aaToolBar_SystemColorsChanged);
+            this.SystemColorsChanged -= new EventHandler(aaThemedToolBar_SystemColorsChanged);
 
             // The down-arrow list is static and shared by every instance, so disposing one toolbar
             // clears it for all; OnPaint reloads it on the next drop-down draw.
@@ -121,7 +121,7 @@ namespace ElleLix.HistClient.Util
       private void InitializeComponent()
       {
          this.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
-         this.SystemColorsChanged += new EventHandler(aaToolBar_SystemColorsChanged);
+         this.SystemColorsChanged += new EventHandler(aaThemedToolBar_SystemColorsChanged);
       }
       #endregion
       #region Public Functions/Properties
@@ -362,7 +362,7 @@ namespace ElleLix.HistClient.Util
       }
       #endregion
       #region aaToolBar private members
-      private void aaToolBar_SystemColorsChanged(object sender, EventArgs e)
+      private void aaThemedToolBar_SystemColorsChanged(object sender, EventArgs e)
       {
          this.Refresh();
       }
