@@ -335,7 +335,7 @@ namespace ElleLix.HistClient.Util
 
                 // Integer division, so a 301-pixel width centres at 150. With centred alignment
                 // this x is the middle of the text, not its left edge.
-                float textCenterX = (float)(m_baseImageWidth / 2);
+                float textCenterX = m_baseImageWidth / 2;
                 using (StringFormat stringFormat = new StringFormat())
                 {
                     stringFormat.Alignment = StringAlignment.Center;

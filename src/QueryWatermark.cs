@@ -22,10 +22,7 @@ namespace ElleLix.HistClient.Util
         {
             // The image name selects an embedded .jpg resource, and the text is drawn on it.
             GenWatermarkImage genWatermarkImage = new GenWatermarkImage(noLicenseInfo, QueryDisableImage);
-            
-            Image imgWaterMark = genWatermarkImage.GenerateWatermarkImage(genWatermarkImage.GetQueryConstant);
-
-            return imgWaterMark;
+            return genWatermarkImage.GenerateWatermarkImage(genWatermarkImage.GetQueryConstant);
         }
 
         public Image CheckGetGraceModeImage()
