@@ -60,7 +60,7 @@ namespace ElleLix.HistClient.Util.Common
         /// <param name="helpFolder"> help folder name </param>
         /// <param name="hostName"> Host name default is LocalHost </param>
         /// <param name="portNumber">Port no: default is 28808 </param>
-        public void ShowHelpDoc(string topicId, string productFolderName, string helpFolder, string hostName = "localhost", string portNumber = "28808")
+        public void ShowHelpDoc(string topicId, string productFolderName, string helpFolder, string hostName = "localhost", string portNumber = HelpViewerConstants.HVPortNumber)
         {
             // The key lives under WOW6432Node in HKLM, and the product name is appended unchanged.
             string key = @"SOFTWARE\WOW6432Node\Galleto\" + productFolderName;
@@ -151,7 +151,7 @@ namespace ElleLix.HistClient.Util.Common
         public static string GetHelpPortNumber()
         {
             // Assign default Port No: 28808
-            string portNo = "28808";
+            string portNo = HelpViewerConstants.HVPortNumber;
             // Reading the Port_AppSetting from the json file; without the ProgramW6432 variable or
             // the settings file, the default stays.
             string programFiles = Environment.GetEnvironmentVariable("ProgramW6432");
