@@ -361,7 +361,7 @@ namespace ElleLix.HistClient.Util
          }
       }
       #endregion
-      #region aaToolBar private members
+      #region aaThemedToolBar private members
       private void aaThemedToolBar_SystemColorsChanged(object sender, EventArgs e)
       {
          this.Refresh();
